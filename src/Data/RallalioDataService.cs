@@ -1,0 +1,86 @@
+using DiscLeague.App.Domain;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace DiscLeague.App.Data
+{
+    public class RallalioDataService : IRallalioDataService
+    {
+        private readonly HttpClient _httpClient;
+        private readonly ILocalStorageRepository _localStorageService;
+
+        public RallalioDataService(HttpClient httpClient, ILocalStorageRepository localStorageRepository)
+        {
+            _httpClient = httpClient;
+            _localStorageService = localStorageRepository;
+        }
+
+        /// <summary>
+        /// Cached under the Leaderboard key for the repository's default two minutes. The
+        /// spreadsheet is fetched only when that entry is missing or expired.
+        /// </summary>
+        public async Task<Leaderboard?> GetLeaderboard()
+        {
+            var players = new List<PlayerStanding>();
+            return await _localStorageService.RetreiveFromCacheOrSource<Leaderboard?>(CacheDataKeys.Leaderboard, async () =>
+            {
+                var url = "https://docs.google.com/spreadsheets/d/YOUR_SPREADSHEET_ID/gviz/tq?tqx=out:csv&sheet=Leaderboard";
+                var response = await _httpClient.GetByteArrayAsync(url);
+
+                var responseString = Encoding.Default.GetString(response);
+
+                // Skip(1) drops the CSV header row. Every remaining row needs at least four
+                // comma-separated columns, or the indexing below throws.
+                var rows = responseString.Split('\n').Skip(1);
+                foreach (var row in rows)
+                {
+                    var columns = row.Split(',');
+                    players.Add(new PlayerStanding
+                    {
+                        Name = Clean(columns[0]).Trim(),
+                        Points = ParseInt(columns[1]),
+                        Rounds = ParseInt(columns[2]),
+                        Handicap = ParseInt(columns[3]),
+                    });
+                }
+
+                return new Leaderboard { Players = players };
+            });
+        }
+
+        /// <summary>
+        /// Strips every double and single quote. Returns null for null input or when nothing is
+        /// left, so "\"\"" becomes null.
+        /// </summary>
+        private string? Clean(string? i)
+        {
+            if (i is null)
+                return null;
+            i = i.Replace("\"", "");
+            i = i.Replace("'", "");
+            if (string.IsNullOrEmpty(i))
+            {
+                return null;
+            }
+
+            return i;
+        }
+
+        /// <summary>
+        /// Empty, quoted-empty or non-numeric cells become null instead of throwing.
+        /// </summary>
+        private int? ParseInt(string i)
+        {
+            i = Clean(i);
+            if (int.TryParse(i, out int parsedValue))
+            {
+                return parsedValue;
+            }
+            return null;
+        }
+    }
+}

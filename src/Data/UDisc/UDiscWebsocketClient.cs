@@ -1,0 +1,226 @@
+using Blazored.LocalStorage;
+using DiscLeague.App.Domain;
+using Newtonsoft.Json;
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
+using System.Web;
+using Websocket.Client;
+
+namespace DiscLeague.App.Data.UDisc
+{
+    /// <summary>
+    /// Talks over a SockJS-style websocket. Outgoing JSON is string-encoded inside a one-element
+    /// array, and incoming data frames start with 'a'.
+    /// </summary>
+    public class UDiscWebsocketClient : IAsyncDisposable, IDisposable
+    {
+        private WebsocketClient Client { get; set; }
+        private readonly string _url = "wss://sync.udisc.com/sockjs/212/148wsbxz/websocket";
+
+        public UDiscWebsocketClient()
+        {
+            Client = new WebsocketClient(new Uri(_url))
+            {
+                Name = "Udisc"
+            };
+        }
+
+        /// <summary>
+        /// Each call starts the socket and does the connect handshake first, and throws unless the
+        /// server confirms it.
+        /// </summary>
+        public async Task<List<T>?> GetResponses<T, K>(UDiscRequest<K> request, int? take = null) where T : Identifiable
+        {
+            await Client.Start();
+            if (!await WaitUntilConnected())
+            {
+                throw new Exception("Failed to connect to websocket");
+            }
+
+
+            var result = await WaitForAllResponses<T, K>(request, take);
+            return result;
+        }
+
+        public async Task<T?> GetResponse<T, K>(UDiscRequest<K> request) where T : class
+        {
+            await Client.Start();
+            if (!await WaitUntilConnected())
+            {
+                throw new Exception("Failed to connect to websocket");
+            }
+
+            var result = await WaitForResponse<T, K>(request);
+            return result;
+        }
+
+        private Task<T?> WaitForResponse<T, K>(UDiscRequest<K> request) where T : class
+        {
+            var singleRepsonseCompletionSource = new TaskCompletionSource<T?>();
+
+            Client.MessageReceived.Subscribe(msg =>
+            {
+                var result = msg.Text;
+
+                // Completes on the first data frame containing "result". Later frames cannot
+                // change the outcome because TrySetResult ignores repeats.
+                if(result.StartsWith("a") && result.Contains("result"))
+                {
+                    var response = DeserializeResponse<MethodResponse<T>>(result);
+                    singleRepsonseCompletionSource.TrySetResult(response.result);
+                }
+            });
+
+            // Sent only after subscribing, so a reply that arrives at once still reaches the
+            // handler.
+            var formattedMessage = FormatMessage(request);
+            Client.Send(formattedMessage);
+
+            return singleRepsonseCompletionSource.Task;
+        }
+
+        private Task<List<T>?> WaitForAllResponses<T, K>(UDiscRequest<K> request, int? take = null) where T : Identifiable
+        {
+            var multiResponseCompletionSource = new TaskCompletionSource<List<T>?>();
+            // ConcurrentBag keeps no order, so the returned list need not follow arrival order.
+            var list = new ConcurrentBag<T>();
+
+            // Each data frame with fields becomes one item whose Id comes from the document id.
+            // Other frames are checked for the ready message naming this request's id, which ends
+            // collection.
+            Client.MessageReceived.Subscribe(msg =>
+            {
+                var result = msg.Text;
+                if (result.StartsWith("a"))
+                {
+                    var r = DeserializeResponse<CollectionResponse<T?>>(result);
+                    if (r?.fields is not null)
+                    {
+                        r.fields.Id = r.id;
+                        list.Add(r.fields);
+
+                        // With take null this comparison is always false, so only the ready
+                        // message completes. With take 20, the 20th document completes early.
+                        if (list.Count() >= take)
+                        {
+                            multiResponseCompletionSource.TrySetResult(list.ToList());
+                        }
+                    }
+                    else
+                    {
+                        var d = DeserializeResponse<ReadyResponse>(result);
+                        if (d?.CorrelationId?.Equals(request.id) is true)
+                        {
+                            multiResponseCompletionSource.TrySetResult(list.ToList());
+                        }
+                    }
+                }
+            });
+
+            var formattedMessage = FormatMessage(request);
+            Client.Send(formattedMessage);
+
+            return multiResponseCompletionSource.Task;
+        }
+
+        private T? DeserializeResponse<T>(string response) where T : class
+        {
+            // Keeps everything from the first '{' and drops the last two characters, then
+            // unescapes quotes: a["{\"msg\":\"ready\"}"] becomes {"msg":"ready"}.
+            var cleaned = response.Substring(response.IndexOf('{'), response.Length - 2 - response.IndexOf('{'));
+            cleaned = cleaned.Replace(@"\""", "\"");
+
+            try
+            {
+                var res = JsonConvert.DeserializeObject<T>(cleaned);
+
+                return res;
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(e);
+            }
+
+            return null;
+        }
+
+        /// <summary>
+        /// Sends the connect message and decides at the second data frame. The result is true if
+        /// either frame said "connected" or gave the reason "Already connected".
+        /// </summary>
+        private Task<bool> WaitUntilConnected()
+        {
+            var websocketConnectedCompletionSource = new TaskCompletionSource<bool>();
+
+            var initialMessage = new
+            {
+                msg = "connect",
+                version = "1",
+                support = new[] { "1", "pre2", "pre1" }
+            };
+
+            bool connected = false;
+            int messagesReceived = 0;
+
+            Client.MessageReceived.Subscribe(msg =>
+            {
+                var result = msg.Text;
+                if (!result.StartsWith("a"))
+                    return;
+
+                ++messagesReceived;
+                var deserialized = DeserializeResponse<ConnectResponse>(result);
+
+                if (deserialized?.msg == "connected" || deserialized?.reason == "Already connected")
+                {
+                    connected = true;
+                }
+
+                // The outcome is fixed at the second frame. A later "connected" frame changes
+                // nothing.
+                if (messagesReceived >= 2)
+                {
+                    websocketConnectedCompletionSource.TrySetResult(connected);
+                }
+            });
+
+            Client.Send(FormatMessage(initialMessage));
+            return websocketConnectedCompletionSource.Task;
+        }
+
+        private string FormatMessage<T>(T obj) where T : class
+        {
+            var serializedMessage = JsonConvert.SerializeObject(obj);
+            // Escapes the JSON as a JavaScript string and wraps it as ["..."]: {"msg":"sub"} is
+            // sent as ["{\"msg\":\"sub\"}"].
+            var requireMessageFormat = HttpUtility.JavaScriptStringEncode(serializedMessage);
+
+            return $@"[""{requireMessageFormat}""]";
+        }
+
+        /// <summary>
+        /// Closes with a normal-closure status before disposing.
+        /// </summary>
+        public async ValueTask DisposeAsync()
+        {
+            if (Client is null)
+                return;
+
+            await Client.Stop(System.Net.WebSockets.WebSocketCloseStatus.NormalClosure, string.Empty);
+            Client.Dispose();
+        }
+
+        /// <summary>
+        /// Disposes without the close handshake that DisposeAsync performs.
+        /// </summary>
+        public void Dispose()
+        {
+            Client.Dispose();
+        }
+    }
+}
