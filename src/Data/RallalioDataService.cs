@@ -1,4 +1,5 @@
 using DiscLeague.App.Domain;
+using Microsoft.Extensions.Configuration;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,9 +13,11 @@ namespace DiscLeague.App.Data
     {
         private readonly HttpClient _httpClient;
         private readonly ILocalStorageRepository _localStorageService;
+        private readonly IConfiguration _configuration;
 
-        public RallalioDataService(HttpClient httpClient, ILocalStorageRepository localStorageRepository)
+        public RallalioDataService(HttpClient httpClient, ILocalStorageRepository localStorageRepository, IConfiguration configuration)
         {
+            _configuration = configuration;
             _httpClient = httpClient;
             _localStorageService = localStorageRepository;
         }
@@ -28,7 +31,7 @@ namespace DiscLeague.App.Data
             var players = new List<PlayerStanding>();
             return await _localStorageService.RetreiveFromCacheOrSource<Leaderboard?>(CacheDataKeys.Leaderboard, async () =>
             {
-                var url = "https://docs.google.com/spreadsheets/d/YOUR_SPREADSHEET_ID/gviz/tq?tqx=out:csv&sheet=Leaderboard";
+                var url = $"{_configuration["SpreadsheetAddress"]}/spreadsheets/d/YOUR_SPREADSHEET_ID/gviz/tq?tqx=out:csv&sheet=Leaderboard";
                 var response = await _httpClient.GetByteArrayAsync(url);
 
                 var responseString = Encoding.Default.GetString(response);

@@ -43,7 +43,7 @@ public class RoundView : ComponentBase, IDisposable
 
     private List<UDiscScoresResult> UDiscScores { get; set; } = null!;
 
-    private Leaderboard Leaderboard { get; set; } = null!;
+    private Domain.Leaderboard Leaderboard { get; set; } = null!;
 
     private Dictionary<string, int> HandicapAdjustments { get; set; } = new();
 
@@ -219,15 +219,15 @@ public class RoundView : ComponentBase, IDisposable
 
         builder.OpenComponent<MudSwitch<bool>>(154);
         builder.AddAttribute(155, "Color", Color.Tertiary);
-        builder.AddAttribute(156, "Checked", Striped);
-        builder.AddAttribute(157, "CheckedChanged", EventCallback.Factory.Create<bool>(this, (bool value) => Striped = value));
+        builder.AddAttribute(156, "Value", Striped);
+        builder.AddAttribute(157, "ValueChanged", EventCallback.Factory.Create<bool>(this, (bool value) => Striped = value));
         builder.AddAttribute(158, "ChildContent", (RenderFragment)(text => text.AddContent(159, "Striped")));
         builder.CloseComponent();
 
         builder.OpenComponent<MudSwitch<bool>>(161);
         builder.AddAttribute(162, "Color", Color.Tertiary);
-        builder.AddAttribute(163, "Checked", AutoRefresh);
-        builder.AddAttribute(164, "CheckedChanged", EventCallback.Factory.Create<bool>(this, AutoRefreshChanged));
+        builder.AddAttribute(163, "Value", AutoRefresh);
+        builder.AddAttribute(164, "ValueChanged", EventCallback.Factory.Create<bool>(this, AutoRefreshChanged));
         builder.AddAttribute(165, "ChildContent", (RenderFragment)(text => text.AddContent(166, "Auto-refresh")));
         builder.CloseComponent();
 
@@ -426,9 +426,9 @@ public class RoundView : ComponentBase, IDisposable
         // row never shows the warning colour.
         if (HandicapAdjustments.ContainsKey(score.Score.playerData.fullName))
         {
-            return $"background-color:{Theme.Palette.Info}";
+            return $"background-color:{Theme.PaletteLight.Info}";
         }
-        return (score.Handicap.HasValue) ? "" : $"background-color:{Theme.Palette.Warning}";
+        return (score.Handicap.HasValue) ? "" : $"background-color:{Theme.PaletteLight.Warning}";
     }
 
     async Task OpenEditHandicapDialog(AdjustedScore r)
@@ -437,7 +437,7 @@ public class RoundView : ComponentBase, IDisposable
         // cancelled.
         var result = await DialogService.Show<HandicapEditDialog>().Result;
 
-        if (!result.Cancelled)
+        if (!result.Canceled)
         {
             var name = r.Score.playerData.fullName;
             // Any earlier entry is removed first, because Dictionary.Add throws on a duplicate

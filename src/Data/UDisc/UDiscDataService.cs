@@ -1,5 +1,6 @@
 using DiscLeague.App.Data.UDisc.Models;
 using DiscLeague.App.Domain;
+using Microsoft.Extensions.Configuration;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -13,9 +14,11 @@ namespace DiscLeague.App.Data.UDisc
     public class UDiscDataService : IUDiscDataService
     {
         private readonly HttpClient _httpClient;
+        private readonly IConfiguration _configuration;
 
-        public UDiscDataService(HttpClient httpClient)
+        public UDiscDataService(HttpClient httpClient, IConfiguration configuration)
         {
+            _configuration = configuration;
             _httpClient = httpClient;
         }
 
@@ -25,7 +28,7 @@ namespace DiscLeague.App.Data.UDisc
         /// </summary>
         public async Task<List<UDiscEvent>?> GetRounds(bool refresh = false)
         {
-            var url = $"https://scores-proxy.example/leagues/sample-club/events-in-series?limit=10&_data=routes/leagues/$slug/events-in-series";
+            var url = $"{_configuration["ScoresProxyAddress"]}/leagues/sample-club/events-in-series?limit=10&_data=routes/leagues/$slug/events-in-series";
             var response = await _httpClient.GetAsync(url);
 
             // A non-success status throws rather than returning null.
@@ -51,10 +54,10 @@ namespace DiscLeague.App.Data.UDisc
             }
 
 
-            // Only upcomingEvents are mapped, and the club prefix is cut from each label. The Id
+            // Today's, past and upcoming events are all mapped, and the club prefix is cut from each label. The Id
             // removes punctuation, collapses whitespace, lowercases, turns spaces into hyphens and
             // appends shortId: "Week 3: Doubles!" with shortId "ab12" gives "week-3-doubles-ab12".
-            return result.leagueEvents.upcomingEvents.Select(s => new UDiscEvent()
+            return result.leagueEvents.eventsToday.Concat(result.leagueEvents.pastEvents).Concat(result.leagueEvents.upcomingEvents).Select(s => new UDiscEvent()
             {
                 courseName = s.location.courseName,
                 selectorLabel = s.name.Replace("Sample Disc Golf Club - ", ""),
@@ -66,7 +69,7 @@ namespace DiscLeague.App.Data.UDisc
         public async Task<List<UDiscScoresResult>?> GetScores(string id)
         {
             // Only round 1 of the event leaderboard is requested.
-            var url = $"https://scores-proxy.example/events/{id}/leaderboard?round=1&_data=routes/events/$slug/leaderboard";
+            var url = $"{_configuration["ScoresProxyAddress"]}/events/{id}/leaderboard?round=1&_data=routes/events/$slug/leaderboard";
             var response = await _httpClient.GetAsync(url);
 
             if (!response.IsSuccessStatusCode)

@@ -15,8 +15,7 @@ namespace DiscLeague.App.Data.UDisc.Models
     public class LeagueEvents
     {
         /// <summary>
-        /// UDiscDataService reads only upcomingEvents. Today's and past events are parsed but never
-        /// mapped.
+        /// UDiscDataService maps all three lists: today's, past and upcoming events.
         /// </summary>
         public List<Event> eventsToday { get; set; }
         public List<Event> pastEvents { get; set; }
