@@ -1,5 +1,6 @@
 using DiscLeague.App.Data.UDisc.Models;
 using DiscLeague.App.Domain;
+using Microsoft.Extensions.Configuration;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -12,9 +13,11 @@ namespace DiscLeague.App.Data.UDisc
     public class UDiscLegacyDataService : IUDiscDataService
     {
         private readonly ILocalStorageRepository _localStorageRepository;
+        private readonly IConfiguration _configuration;
 
-        public UDiscLegacyDataService(ILocalStorageRepository localStorageRepository)
+        public UDiscLegacyDataService(ILocalStorageRepository localStorageRepository, IConfiguration configuration)
         {
+            _configuration = configuration;
             _localStorageRepository = localStorageRepository;
         }
 
@@ -31,7 +34,7 @@ namespace DiscLeague.App.Data.UDisc
             {
                 // A new socket per fetch, disposed when the lambda returns. Collection ends after
                 // 20 events or at the subscription's ready message.
-                using var _client = new UDiscWebsocketClient();
+                using var _client = new UDiscWebsocketClient(_configuration["LiveSyncAddress"]!);
                 var request = new RoundRequest("YOUR_LEAGUE_ID");
                 return await _client.GetResponses<UDiscEvent, string>(request, 20);
             }, 10);
@@ -40,7 +43,7 @@ namespace DiscLeague.App.Data.UDisc
         public async Task<List<UDiscScoresResult>?> GetScores(string id)
         {
             // Scores are never cached. Each call opens and disposes its own socket.
-            using var _client = new UDiscWebsocketClient();
+            using var _client = new UDiscWebsocketClient(_configuration["LiveSyncAddress"]!);
             var request = new ScoresRequest(id);
             var responses = await _client.GetResponse<List<UDiscScoresResult>, object>(request);
             return responses;

@@ -20,11 +20,11 @@ namespace DiscLeague.App.Data.UDisc
     public class UDiscWebsocketClient : IAsyncDisposable, IDisposable
     {
         private WebsocketClient Client { get; set; }
-        private readonly string _url = "wss://sync.udisc.com/sockjs/212/148wsbxz/websocket";
+        private readonly string _url = "/sockjs/212/148wsbxz/websocket";
 
-        public UDiscWebsocketClient()
+        public UDiscWebsocketClient(string syncAddress)
         {
-            Client = new WebsocketClient(new Uri(_url))
+            Client = new WebsocketClient(new Uri(syncAddress + _url))
             {
                 Name = "Udisc"
             };
