@@ -36,15 +36,17 @@ namespace DiscLeague.App.Data
 
                 var responseString = Encoding.Default.GetString(response);
 
-                // Skip(1) drops the CSV header row. Every remaining row needs at least four
-                // comma-separated columns, or the indexing below throws.
+                // Skip(1) drops the CSV header row. Rows with fewer than four comma-separated
+                // columns, such as an empty last line, are skipped.
                 var rows = responseString.Split('\n').Skip(1);
                 foreach (var row in rows)
                 {
                     var columns = row.Split(',');
+                    if (columns.Length < 4)
+                        continue;
                     players.Add(new PlayerStanding
                     {
-                        Name = Clean(columns[0]).Trim(),
+                        Name = Clean(columns[0])?.Trim(),
                         Points = ParseInt(columns[1]),
                         Rounds = ParseInt(columns[2]),
                         Handicap = ParseInt(columns[3]),

@@ -19,8 +19,8 @@ public partial class Leaderboard : ComponentBase
     {
         if (string.IsNullOrWhiteSpace(searchString))
             return true;
-        // A player with a null Name would throw here while searching.
-        if (player.Name.Contains(searchString, StringComparison.OrdinalIgnoreCase))
+        // A player with a null Name, from an empty name cell, never matches a search.
+        if (player.Name?.Contains(searchString, StringComparison.OrdinalIgnoreCase) is true)
             return true;
         return false;
     }

@@ -311,8 +311,11 @@ public class RoundView : ComponentBase, IDisposable
             {
                 RefreshSeconds = RefreshInterval;
                 semaphore = true;
-                InvokeAsync(() => Recalculate());
-                semaphore = false;
+                InvokeAsync(async () =>
+                {
+                    try { await Recalculate(); }
+                    finally { semaphore = false; }
+                });
             }
             else
             {
@@ -391,6 +394,13 @@ public class RoundView : ComponentBase, IDisposable
 
     private int? ResolveHandicap(PlayerData player)
     {
+        // A manually entered handicap, keyed by full name, takes priority over the leaderboard,
+        // and applies even when the leaderboard is missing or empty.
+        if (HandicapAdjustments.ContainsKey(player.fullName))
+        {
+            return HandicapAdjustments[player.fullName];
+        }
+
         var players = Leaderboard?.Players;
         if (players == null || !players.Any())
         {
@@ -401,14 +411,6 @@ public class RoundView : ComponentBase, IDisposable
         // first matching leaderboard entry wins. Entries with blank names are skipped.
         foreach (var p in players.Where(p => !string.IsNullOrWhiteSpace(p.Name)))
         {
-            // A manually entered handicap, keyed by full name, takes priority over the
-            // leaderboard. This lookup only runs inside the loop, so it is reached only when the
-            // leaderboard has at least one player with a non-blank name.
-            if (HandicapAdjustments.ContainsKey(player.fullName))
-            {
-                return HandicapAdjustments[player.fullName];
-            }
-
             var name = p.Name.ToUpperInvariant();
             if (name.Equals(player.fullName.ToUpperInvariant()) || name.Equals(player.name.ToUpperInvariant()))
             {

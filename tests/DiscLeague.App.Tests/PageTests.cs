@@ -16,6 +16,8 @@ public class PageTests : BunitContext, IClassFixture<StandIn>, IAsyncLifetime
     public PageTests(StandIn standIn)
     {
         JSInterop.Mode = JSRuntimeMode.Loose;
+        // The first page of a run also waits for the stand-in's first answers.
+        DefaultWaitTimeout = TimeSpan.FromSeconds(10);
         standIn.AddServices(Services);
     }
 
@@ -69,9 +71,11 @@ public class PageTests : BunitContext, IClassFixture<StandIn>, IAsyncLifetime
     public void The_leaderboard_shows_the_sheets_players_and_the_search_narrows_them()
     {
         var app = Open("/leaderboard");
-        app.WaitForAssertion(() => Assert.Contains("5 total players", app.Markup));
+        // The sheet's empty row is kept as a nameless player; its one-cell note row is skipped.
+        app.WaitForAssertion(() => Assert.Contains("6 total players", app.Markup));
         Assert.Equal(["Alice Archer", "4", "120", "20", "6"], Rows(app)[0]);
         Assert.Equal(["Eve Eagle", "", "30", "15", "2"], Rows(app)[4]);
+        Assert.Equal(["", "", "", "0", ""], Rows(app)[5]);
 
         app.Find("input").Change("bird");
         Assert.Equal(["Ben Birdie"], Rows(app).Select(r => r[0]));

@@ -63,16 +63,17 @@ namespace DiscLeague.App.Data.UDisc
         {
             var singleRepsonseCompletionSource = new TaskCompletionSource<T?>();
 
-            Client.MessageReceived.Subscribe(msg =>
+            var subscription = Client.MessageReceived.Subscribe(msg =>
             {
                 var result = msg.Text;
 
-                // Completes on the first data frame containing "result". Later frames cannot
-                // change the outcome because TrySetResult ignores repeats.
+                // Completes on the first data frame containing "result", with null if that frame
+                // does not deserialize. Later frames cannot change the outcome because
+                // TrySetResult ignores repeats.
                 if(result.StartsWith("a") && result.Contains("result"))
                 {
                     var response = DeserializeResponse<MethodResponse<T>>(result);
-                    singleRepsonseCompletionSource.TrySetResult(response.result);
+                    singleRepsonseCompletionSource.TrySetResult(response?.result);
                 }
             });
 
@@ -81,6 +82,7 @@ namespace DiscLeague.App.Data.UDisc
             var formattedMessage = FormatMessage(request);
             Client.Send(formattedMessage);
 
+            singleRepsonseCompletionSource.Task.ContinueWith(_ => subscription.Dispose());
             return singleRepsonseCompletionSource.Task;
         }
 
@@ -93,7 +95,7 @@ namespace DiscLeague.App.Data.UDisc
             // Each data frame with fields becomes one item whose Id comes from the document id.
             // Other frames are checked for the ready message naming this request's id, which ends
             // collection.
-            Client.MessageReceived.Subscribe(msg =>
+            var subscription = Client.MessageReceived.Subscribe(msg =>
             {
                 var result = msg.Text;
                 if (result.StartsWith("a"))
@@ -125,18 +127,17 @@ namespace DiscLeague.App.Data.UDisc
             var formattedMessage = FormatMessage(request);
             Client.Send(formattedMessage);
 
+            multiResponseCompletionSource.Task.ContinueWith(_ => subscription.Dispose());
             return multiResponseCompletionSource.Task;
         }
 
         private T? DeserializeResponse<T>(string response) where T : class
         {
-            // Keeps everything from the first '{' and drops the last two characters, then
-            // unescapes quotes: a["{\"msg\":\"ready\"}"] becomes {"msg":"ready"}.
-            var cleaned = response.Substring(response.IndexOf('{'), response.Length - 2 - response.IndexOf('{'));
-            cleaned = cleaned.Replace(@"\""", "\"");
-
+            // Reads the JSON string array after the 'a' and keeps its first string:
+            // a["{\"msg\":\"ready\"}"] becomes {"msg":"ready"}.
             try
             {
+                var cleaned = JsonConvert.DeserializeObject<string[]>(response.Substring(1))![0];
                 var res = JsonConvert.DeserializeObject<T>(cleaned);
 
                 return res;
@@ -167,7 +168,7 @@ namespace DiscLeague.App.Data.UDisc
             bool connected = false;
             int messagesReceived = 0;
 
-            Client.MessageReceived.Subscribe(msg =>
+            var subscription = Client.MessageReceived.Subscribe(msg =>
             {
                 var result = msg.Text;
                 if (!result.StartsWith("a"))
@@ -190,6 +191,7 @@ namespace DiscLeague.App.Data.UDisc
             });
 
             Client.Send(FormatMessage(initialMessage));
+            websocketConnectedCompletionSource.Task.ContinueWith(_ => subscription.Dispose());
             return websocketConnectedCompletionSource.Task;
         }
 
