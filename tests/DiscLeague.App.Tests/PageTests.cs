@@ -34,8 +34,12 @@ public class PageTests : BunitContext, IClassFixture<StandIn>, IAsyncLifetime
         return Render<App>();
     }
 
-    private static void Click(IRenderedComponent<App> app, string text) =>
+    // A dialog or a page may still be rendering, so the button is waited for.
+    private static void Click(IRenderedComponent<App> app, string text)
+    {
+        app.WaitForAssertion(() => Assert.Contains(app.FindAll("button"), b => b.TextContent.Trim() == text));
         app.FindAll("button").Last(b => b.TextContent.Trim() == text).Click();
+    }
 
     private static List<string[]> Rows(IRenderedComponent<App> app) =>
         app.FindAll("tbody tr").Select(row => row.QuerySelectorAll("td").Select(cell => cell.TextContent.Trim()).ToArray()).ToList();
@@ -73,12 +77,14 @@ public class PageTests : BunitContext, IClassFixture<StandIn>, IAsyncLifetime
         var app = Open("/leaderboard");
         // The sheet's empty row is kept as a nameless player; its one-cell note row is skipped.
         app.WaitForAssertion(() => Assert.Contains("6 total players", app.Markup));
+        // The table's virtualized rows render after the count.
+        app.WaitForAssertion(() => Assert.Equal(6, Rows(app).Count));
         Assert.Equal(["Alice Archer", "4", "120", "20", "6"], Rows(app)[0]);
         Assert.Equal(["Eve Eagle", "", "30", "15", "2"], Rows(app)[4]);
         Assert.Equal(["", "", "", "0", ""], Rows(app)[5]);
 
         app.Find("input").Change("bird");
-        Assert.Equal(["Ben Birdie"], Rows(app).Select(r => r[0]));
+        app.WaitForAssertion(() => Assert.Equal(["Ben Birdie"], Rows(app).Select(r => r[0])));
     }
 
     [Fact]
@@ -129,7 +135,7 @@ public class PageTests : BunitContext, IClassFixture<StandIn>, IAsyncLifetime
         Assert.Contains("2 Players have no handicap", app.Markup);
 
         EveRow().QuerySelector("button")!.Click();
-        app.Find(".mud-dialog input").Change("5");
+        app.WaitForElement(".mud-dialog input").Change("5");
         Click(app, "OK");
         app.WaitForAssertion(() => Assert.Contains("1 Players have no handicap", app.Markup));
 
