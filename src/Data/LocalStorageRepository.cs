@@ -40,7 +40,7 @@ namespace DiscLeague.App.Data
                 var sourceData = await retreiveFromSource();
                 if (sourceData is null)
                 {
-                    return await Task.FromResult<T?>(null);
+                    return null;
                 }
 
                 await LocalStorage.SetItemAsync(expiryKey, DateTime.Now.AddMinutes(expiryMinutes));
@@ -78,8 +78,7 @@ namespace DiscLeague.App.Data
 
         public async Task<List<T>?> GetAll<T>() where T : Identifiable
         {
-            var list = await LocalStorage.GetItemAsync<List<T>>(typeof(T).Name);
-            return list;
+            return await LocalStorage.GetItemAsync<List<T>>(typeof(T).Name);
         }
 
 
@@ -87,8 +86,7 @@ namespace DiscLeague.App.Data
         {
             var list = await GetAll<T>();
             // Null when nothing is stored under the type name or no Id matches.
-            var item = list?.FirstOrDefault(i => i.Id == id) ?? await Task.FromResult<T?>(null);
-            return item;
+            return list?.FirstOrDefault(i => i.Id == id);
         }
 
         private async Task Save<T>(List<T> list)

@@ -62,7 +62,7 @@ namespace DiscLeague.App.Data.UDisc
                 courseName = s.location.courseName,
                 selectorLabel = s.name.Replace("Sample Disc Golf Club - ", ""),
                 startDate = s.startDate,
-                Id = Regex.Replace(new string(new string(s.name.Where(c => !Char.IsPunctuation(c)).ToArray())), @"\s+", " ").ToLowerInvariant().Trim().Replace(" ", "-") + "-" + s.shortId
+                Id = Regex.Replace(new string(s.name.Where(c => !Char.IsPunctuation(c)).ToArray()), @"\s+", " ").ToLowerInvariant().Trim().Replace(" ", "-") + "-" + s.shortId
             }).ToList();
         }
 

@@ -45,8 +45,7 @@ namespace DiscLeague.App.Data.UDisc
             // Scores are never cached. Each call opens and disposes its own socket.
             using var _client = new UDiscWebsocketClient(_configuration["LiveSyncAddress"]!);
             var request = new ScoresRequest(id);
-            var responses = await _client.GetResponse<List<UDiscScoresResult>, object>(request);
-            return responses;
+            return await _client.GetResponse<List<UDiscScoresResult>, object>(request);
         }
     }
 }

@@ -43,8 +43,7 @@ namespace DiscLeague.App.Data.UDisc
             }
 
 
-            var result = await WaitForAllResponses<T, K>(request, take);
-            return result;
+            return await WaitForAllResponses<T, K>(request, take);
         }
 
         public async Task<T?> GetResponse<T, K>(UDiscRequest<K> request) where T : class
@@ -55,8 +54,7 @@ namespace DiscLeague.App.Data.UDisc
                 throw new Exception("Failed to connect to websocket");
             }
 
-            var result = await WaitForResponse<T, K>(request);
-            return result;
+            return await WaitForResponse<T, K>(request);
         }
 
         private Task<T?> WaitForResponse<T, K>(UDiscRequest<K> request) where T : class
@@ -79,8 +77,7 @@ namespace DiscLeague.App.Data.UDisc
 
             // Sent only after subscribing, so a reply that arrives at once still reaches the
             // handler.
-            var formattedMessage = FormatMessage(request);
-            Client.Send(formattedMessage);
+            Client.Send(FormatMessage(request));
 
             singleRepsonseCompletionSource.Task.ContinueWith(_ => subscription.Dispose());
             return singleRepsonseCompletionSource.Task;
@@ -124,8 +121,7 @@ namespace DiscLeague.App.Data.UDisc
                 }
             });
 
-            var formattedMessage = FormatMessage(request);
-            Client.Send(formattedMessage);
+            Client.Send(FormatMessage(request));
 
             multiResponseCompletionSource.Task.ContinueWith(_ => subscription.Dispose());
             return multiResponseCompletionSource.Task;
@@ -138,9 +134,7 @@ namespace DiscLeague.App.Data.UDisc
             try
             {
                 var cleaned = JsonConvert.DeserializeObject<string[]>(response.Substring(1))![0];
-                var res = JsonConvert.DeserializeObject<T>(cleaned);
-
-                return res;
+                return JsonConvert.DeserializeObject<T>(cleaned);
             }
             catch (Exception e)
             {
