@@ -12,14 +12,14 @@ namespace DiscLeague.App.Data
     public class RallalioDataService : IRallalioDataService
     {
         private readonly HttpClient _httpClient;
-        private readonly ILocalStorageRepository _localStorageService;
+        private readonly ILocalStorageRepository _localStorageRepository;
         private readonly IConfiguration _configuration;
 
         public RallalioDataService(HttpClient httpClient, ILocalStorageRepository localStorageRepository, IConfiguration configuration)
         {
             _configuration = configuration;
             _httpClient = httpClient;
-            _localStorageService = localStorageRepository;
+            _localStorageRepository = localStorageRepository;
         }
 
         /// <summary>
@@ -29,7 +29,7 @@ namespace DiscLeague.App.Data
         public async Task<Leaderboard?> GetLeaderboard()
         {
             var players = new List<PlayerStanding>();
-            return await _localStorageService.RetreiveFromCacheOrSource<Leaderboard?>(CacheDataKeys.Leaderboard, async () =>
+            return await _localStorageRepository.RetreiveFromCacheOrSource<Leaderboard?>(CacheDataKeys.Leaderboard, async () =>
             {
                 var url = $"{_configuration["SpreadsheetAddress"]}/spreadsheets/d/YOUR_SPREADSHEET_ID/gviz/tq?tqx=out:csv&sheet=Leaderboard";
                 var response = await _httpClient.GetByteArrayAsync(url);
@@ -61,27 +61,27 @@ namespace DiscLeague.App.Data
         /// Strips every double and single quote. Returns null for null input or when nothing is
         /// left, so "\"\"" becomes null.
         /// </summary>
-        private string? Clean(string? i)
+        private string? Clean(string? cell)
         {
-            if (i is null)
+            if (cell is null)
                 return null;
-            i = i.Replace("\"", "");
-            i = i.Replace("'", "");
-            if (string.IsNullOrEmpty(i))
+            cell = cell.Replace("\"", "");
+            cell = cell.Replace("'", "");
+            if (string.IsNullOrEmpty(cell))
             {
                 return null;
             }
 
-            return i;
+            return cell;
         }
 
         /// <summary>
         /// Empty, quoted-empty or non-numeric cells become null instead of throwing.
         /// </summary>
-        private int? ParseInt(string i)
+        private int? ParseInt(string cell)
         {
-            i = Clean(i);
-            if (int.TryParse(i, out int parsedValue))
+            cell = Clean(cell);
+            if (int.TryParse(cell, out int parsedValue))
             {
                 return parsedValue;
             }

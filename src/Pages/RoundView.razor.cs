@@ -377,8 +377,8 @@ public class RoundView : ComponentBase, IDisposable
             }
             else
             {
-                var sub = Scores.IndexOf(first) + 1;
-                score.Placing = $"T{sub}";
+                var firstPosition = Scores.IndexOf(first) + 1;
+                score.Placing = $"T{firstPosition}";
             }
             // Place is always the plain row position, even for tied players. The "Place" column
             // sorts on this value, while the cell shows Placing.

@@ -35,11 +35,11 @@ namespace DiscLeague.App.Data.UDisc
             if (!response.IsSuccessStatusCode)
                 throw new Exception("failed to retreive events from udisc");
 
-            var resposonse = await response.Content.ReadAsStringAsync();
+            var json = await response.Content.ReadAsStringAsync();
 
             // The error handler marks each failing member as handled. That member keeps its
             // default, so a partly malformed payload still produces a result.
-            var result = JsonConvert.DeserializeObject<UDiscEventsResult>(resposonse, new JsonSerializerSettings()
+            var result = JsonConvert.DeserializeObject<UDiscEventsResult>(json, new JsonSerializerSettings()
             {
                 Error = (serializer, err) =>
                 {
@@ -75,9 +75,9 @@ namespace DiscLeague.App.Data.UDisc
             if (!response.IsSuccessStatusCode)
                 throw new Exception("failed to retreive leaderboard from udisc");
 
-            var resposonse = await response.Content.ReadAsStringAsync();
+            var json = await response.Content.ReadAsStringAsync();
 
-            var result = JsonConvert.DeserializeObject<UDiscLeaderboardResult>(resposonse, new JsonSerializerSettings()
+            var result = JsonConvert.DeserializeObject<UDiscLeaderboardResult>(json, new JsonSerializerSettings()
             {
                 Error = (serializer, err) =>
                 {

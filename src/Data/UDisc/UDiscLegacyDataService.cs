@@ -34,18 +34,18 @@ namespace DiscLeague.App.Data.UDisc
             {
                 // A new socket per fetch, disposed when the lambda returns. Collection ends after
                 // 20 events or at the subscription's ready message.
-                using var _client = new UDiscWebsocketClient(_configuration["LiveSyncAddress"]!);
+                using var client = new UDiscWebsocketClient(_configuration["LiveSyncAddress"]!);
                 var request = new RoundRequest("YOUR_LEAGUE_ID");
-                return await _client.GetResponses<UDiscEvent, string>(request, 20);
+                return await client.GetResponses<UDiscEvent, string>(request, 20);
             }, 10);
         }
 
         public async Task<List<UDiscScoresResult>?> GetScores(string id)
         {
             // Scores are never cached. Each call opens and disposes its own socket.
-            using var _client = new UDiscWebsocketClient(_configuration["LiveSyncAddress"]!);
+            using var client = new UDiscWebsocketClient(_configuration["LiveSyncAddress"]!);
             var request = new ScoresRequest(id);
-            return await _client.GetResponse<List<UDiscScoresResult>, object>(request);
+            return await client.GetResponse<List<UDiscScoresResult>, object>(request);
         }
     }
 }

@@ -59,7 +59,7 @@ namespace DiscLeague.App.Data.UDisc
 
         private Task<T?> WaitForResponse<T, K>(UDiscRequest<K> request) where T : class
         {
-            var singleRepsonseCompletionSource = new TaskCompletionSource<T?>();
+            var singleResponseCompletionSource = new TaskCompletionSource<T?>();
 
             var subscription = Client.MessageReceived.Subscribe(msg =>
             {
@@ -71,7 +71,7 @@ namespace DiscLeague.App.Data.UDisc
                 if(result.StartsWith("a") && result.Contains("result"))
                 {
                     var response = DeserializeResponse<MethodResponse<T>>(result);
-                    singleRepsonseCompletionSource.TrySetResult(response?.result);
+                    singleResponseCompletionSource.TrySetResult(response?.result);
                 }
             });
 
@@ -79,8 +79,8 @@ namespace DiscLeague.App.Data.UDisc
             // handler.
             Client.Send(FormatMessage(request));
 
-            singleRepsonseCompletionSource.Task.ContinueWith(_ => subscription.Dispose());
-            return singleRepsonseCompletionSource.Task;
+            singleResponseCompletionSource.Task.ContinueWith(_ => subscription.Dispose());
+            return singleResponseCompletionSource.Task;
         }
 
         private Task<List<T>?> WaitForAllResponses<T, K>(UDiscRequest<K> request, int? take = null) where T : Identifiable
@@ -194,9 +194,9 @@ namespace DiscLeague.App.Data.UDisc
             var serializedMessage = JsonConvert.SerializeObject(obj);
             // Escapes the JSON as a JavaScript string and wraps it as ["..."]: {"msg":"sub"} is
             // sent as ["{\"msg\":\"sub\"}"].
-            var requireMessageFormat = HttpUtility.JavaScriptStringEncode(serializedMessage);
+            var escapedMessage = HttpUtility.JavaScriptStringEncode(serializedMessage);
 
-            return $@"[""{requireMessageFormat}""]";
+            return $@"[""{escapedMessage}""]";
         }
 
         /// <summary>
